@@ -127,7 +127,7 @@ public static class WorkTimeCalculator
                     breakTime += CalcBreakOverlap(
                         record.StartTime.Value, record.EndTime.Value,
                         settings.Break1Start, settings.Break1End,
-                        record.LogicalDate);
+                        record.LogicalDate, resetHour);
                 }
 
                 if (settings.Break2Enabled)
@@ -135,7 +135,7 @@ public static class WorkTimeCalculator
                     breakTime += CalcBreakOverlap(
                         record.StartTime.Value, record.EndTime.Value,
                         settings.Break2Start, settings.Break2End,
-                        record.LogicalDate);
+                        record.LogicalDate, resetHour);
                 }
 
                 record.BreakTime = breakTime;
@@ -211,16 +211,15 @@ public static class WorkTimeCalculator
     private static TimeSpan CalcBreakOverlap(
         DateTime workStart, DateTime workEnd,
         TimeSpan breakStart, TimeSpan breakEnd,
-        DateTime logicalDate)
+        DateTime logicalDate, int resetHour)
     {
         // A band that wraps past midnight (end not after start) never counts as a break.
         if (breakEnd <= breakStart) return TimeSpan.Zero;
 
-        // Break bands are anchored to the logical date, not to the event's calendar date. A break
-        // after midnight on a reset-hour day therefore lands on the wrong calendar day and
-        // overlaps nothing.
-        var breakStartDt = logicalDate.Date + breakStart;
-        var breakEndDt = logicalDate.Date + breakEnd;
+        // A band that starts before the reset hour lies after midnight, on the next calendar day.
+        var bandDate = breakStart.Hours < resetHour ? logicalDate.Date.AddDays(1) : logicalDate.Date;
+        var breakStartDt = bandDate + breakStart;
+        var breakEndDt = bandDate + breakEnd;
 
         var overlapStart = workStart > breakStartDt ? workStart : breakStartDt;
         var overlapEnd = workEnd < breakEndDt ? workEnd : breakEndDt;

@@ -101,11 +101,12 @@ public class WorkTimeCalculatorTests
     }
 
     [Theory]
-    [InlineData(false, "12:00", "13:00", "08:50", 0)]
-    [InlineData(true, "12:00", "13:00", "12:30", 30)]
-    [InlineData(true, "13:00", "12:00", "08:50", 0)]
+    [InlineData(false, "12:00", "13:00", "08:50", "18:10", 0)]
+    [InlineData(true, "12:00", "13:00", "12:30", "18:10", 30)]
+    [InlineData(true, "13:00", "12:00", "08:50", "18:10", 0)]
+    [InlineData(true, "01:00", "02:00", "21:00", "+1 03:00", 60)]
     public void BreakTime_IsTheBandsOverlapWithTheWorkSpan(
-        bool enabled, string bandStart, string bandEnd, string workStart, int expectedMinutes)
+        bool enabled, string bandStart, string bandEnd, string workStart, string workEnd, int expectedMinutes)
     {
         var settings = Settings();
         settings.Break1Enabled = enabled;
@@ -114,10 +115,10 @@ public class WorkTimeCalculatorTests
 
         var record = CalculateDay(settings,
             Event(SystemEventType.Startup, workStart),
-            Event(SystemEventType.Shutdown, "18:10"));
+            Event(SystemEventType.Shutdown, workEnd));
 
         Assert.Equal(TimeSpan.FromMinutes(expectedMinutes), record.BreakTime);
-        Assert.Equal(At("18:10") - At(workStart) - record.BreakTime, record.WorkTime);
+        Assert.Equal(At(workEnd) - At(workStart) - record.BreakTime, record.WorkTime);
     }
 
     [Theory]
